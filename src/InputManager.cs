@@ -113,6 +113,11 @@ public static class InputManager {
 		if ( _rumbling[p] && Time.time > _rumbleStop[p] ) {
 			_rumbling[p] = false;
 		}
+		// While rumbling, the hand's mapped controller gets a light pulse on every update.
+		SteamVR_TrackedObject tracked = (p == 1 ? _leftTracker : _rightTracker);
+		if ( _rumbling[p] && tracked != null ) {
+			SteamVR_Controller.Input((int)tracked.index).TriggerHapticPulse(500);
+		}
 	}
 
 	/// <summary>
