@@ -32,7 +32,7 @@ static class Game {
 	}
 
 	public static GameObject Child( Transform parent, string name ) {
-		return Engine.objects.First(go => go.transform.parent == parent && go.name.StartsWith(name));
+		return Engine.objects.First(go => go.transform.parent == parent && go.name == name);
 	}
 
 	public static void Near( Vector3 expected, Vector3 actual ) {

@@ -14,8 +14,9 @@ public class WorldTests {
 			Engine.prefabs[prefab] = () => {
 				var go = new GameObject(prefab);
 				go.AddComponent<PhotonView>();
-				go.AddComponent<NetworkedBall>().avatar = new GameObject("Avatar");
-				go.GetComponent<NetworkedBall>().avatar.transform.SetParent(go.transform);
+				var avatar = new GameObject("Avatar");
+				avatar.transform.SetParent(go.transform);
+				go.AddComponent<NetworkedBall>().avatar = avatar;
 				return go;
 			};
 		var own = PhotonNetwork.Instantiate(prefab, Vector3.zero, Quaternion.identity, 0);
