@@ -33,8 +33,14 @@ public class NetworkedBall : Photon.MonoBehaviour {
 
 	void OnPhotonSerializeView( PhotonStream stream, PhotonMessageInfo info ) {
 		if ( stream.isWriting ) {
-			stream.SendNext( _cameraRig.LocalSpace.position );
-			stream.SendNext( _cameraRig.LocalSpace.rotation );
+			// Before Start assigns the rig, this object's own transform is sent instead.
+			if ( _cameraRig == null ) {
+				stream.SendNext( transform.position );
+				stream.SendNext( transform.rotation );
+			} else {
+				stream.SendNext( _cameraRig.LocalSpace.position );
+				stream.SendNext( _cameraRig.LocalSpace.rotation );
+			}
 		} else {
 			_targetPosition = (Vector3)stream.ReceiveNext();
 			_targetRotation = (Quaternion)stream.ReceiveNext();

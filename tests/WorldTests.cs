@@ -35,6 +35,11 @@ public class WorldTests {
 		theirs.GetComponent<PhotonView>().Receive(new Vector3(0, 0, 9), Quaternion.identity);
 		Engine.Frame();
 		Near(new Vector3(0, 0, 9 * 16f / 90), avatar.transform.position);
+
+		// A copy handed to this client streams before any Start of its own has found the rig.
+		theirs.GetComponent<PhotonView>().TransferOwnership(PhotonNetwork.player.ID);
+		Run(10);
+		Near(theirs.transform.position, (Vector3)theirs.GetComponent<PhotonView>().sent.ReceiveNext());
 	}
 
 	[Fact]
