@@ -109,9 +109,9 @@ public class HandController : MonoBehaviour {
 			body.angularVelocity = controller.angularVelocity;
 		}
 		
-		// Sets the spin cap to the thrown spin so the physics engine does not clamp it. Zero spin
-		// sets the cap to zero.
-		body.maxAngularVelocity = body.angularVelocity.magnitude;
+		// Raises the spin cap to the thrown spin so the physics engine does not clamp it; a throw
+		// never lowers it.
+		body.maxAngularVelocity = Mathf.Max(body.maxAngularVelocity, body.angularVelocity.magnitude);
 		_activePickup = null;
 		ShowMesh(true);
 	}
@@ -170,7 +170,7 @@ public class HandController : MonoBehaviour {
 						_ball.angularVelocity = controller.angularVelocity;
 					}
 					
-					_ball.maxAngularVelocity = _ball.angularVelocity.magnitude;
+					_ball.maxAngularVelocity = Mathf.Max(_ball.maxAngularVelocity, _ball.angularVelocity.magnitude);
 					_ball = null;
 				}
 				ShowMesh(true);

@@ -434,6 +434,10 @@ namespace UnityEngine {
 
 	public static class Mathf {
 		public const float Deg2Rad = (float)Math.PI / 180;
+
+		public static float Max( float a, float b ) {
+			return Math.Max(a, b);
+		}
 	}
 
 	public static class Debug {

@@ -52,12 +52,12 @@ public class HandTests {
 
 		rig.GlobalSpace.rotation = Quaternion.AngleAxis(90, Vector3.up);
 		right.velocity = new Vector3(0, 0, 1);
-		right.angularVelocity = new Vector3(0, 2, 0);
+		right.angularVelocity = new Vector3(0, 10, 0);
 		right.touched = 0;
 		Run(2);
 		Assert.Null(item.GetComponent<FixedJoint>());
 		Near(new Vector3(1, 0, 0), body.velocity);
-		Assert.Equal(2, body.maxAngularVelocity, 3);
+		Assert.Equal(10, body.maxAngularVelocity, 3);
 		Near(Vector3.one, mesh.localScale);
 	}
 
@@ -100,6 +100,8 @@ public class HandTests {
 		Run(2);
 		right.touched = 0;
 		Run(180);
+		// Dropped without spin, it keeps the spin cap it had.
+		Assert.Equal(7, sword.GetComponent<Rigidbody>().maxAngularVelocity);
 		right.touched = Trigger;
 		Run(180);
 		Assert.True(sword);
