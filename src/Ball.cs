@@ -10,7 +10,7 @@ public class Ball : MonoBehaviour
 
     [SerializeField]
     private float _maxSpeed = 50.0f;
-    private float _maxSpeed2;
+    private float _maxSpeedSquared;
 
     static List<Ball> _activeBalls = new List<Ball>();
     private Rigidbody _rigidBody;
@@ -20,7 +20,7 @@ public class Ball : MonoBehaviour
     {
         // Squared once so FixedUpdate can compare against sqrMagnitude without a square root; 50
         // gives 2500.
-        _maxSpeed2 = _maxSpeed * _maxSpeed;
+        _maxSpeedSquared = _maxSpeed * _maxSpeed;
 
         _rigidBody = GetComponent<Rigidbody>();
     }
@@ -33,7 +33,7 @@ public class Ball : MonoBehaviour
             return;
         }
 
-        if (_rigidBody.velocity.sqrMagnitude > _maxSpeed2)
+        if (_rigidBody.velocity.sqrMagnitude > _maxSpeedSquared)
         {
             var vel = _rigidBody.velocity;
             vel.Normalize ();
