@@ -20,10 +20,10 @@ public class HandController : MonoBehaviour {
 	private FixedJoint _joint;
 	[SerializeField]
 	private Rigidbody _attachPoint;
-	private Vector3 _myLastPos = Vector3.zero;
-	private Quaternion _myLastRotation = Quaternion.identity;
-	private Vector3 _myLastPos2 = Vector3.zero;
-	private Quaternion _myLastRotation2 = Quaternion.identity;
+	private Vector3 _lastBallPos = Vector3.zero;
+	private Quaternion _lastBallRotation = Quaternion.identity;
+	private Vector3 _lastHandPos = Vector3.zero;
+	private Quaternion _lastHandRotation = Quaternion.identity;
 
 	private GameObject _item;
 
@@ -178,10 +178,10 @@ public class HandController : MonoBehaviour {
 		}
 
 		if ( _ball != null ) {
-			_myLastPos = _ball.transform.position;
-			_myLastRotation = _ball.transform.rotation;
+			_lastBallPos = _ball.transform.position;
+			_lastBallRotation = _ball.transform.rotation;
 		}
-		_myLastPos2 = transform.position;
-		_myLastRotation2 = transform.rotation;
+		_lastHandPos = transform.position;
+		_lastHandRotation = transform.rotation;
 	}
 }
