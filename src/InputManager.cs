@@ -129,8 +129,8 @@ public static class InputManager {
 		_rumbleStop[index] = Time.time + duration;
 	}
 
-	public static void MapController( bool _leftHand, SteamVR_TrackedObject tracked ) {
-		if ( _leftHand ) {
+	public static void MapController( bool leftHand, SteamVR_TrackedObject tracked ) {
+		if ( leftHand ) {
 			_leftTracker = tracked;
 		} else {
 			_rightTracker = tracked;
