@@ -54,8 +54,7 @@ public class HandController : MonoBehaviour {
 		float angle;
 		Vector3 axis;
 		rot.ToAngleAxis(out angle, out axis);
-		Vector3 angular = axis*(angle * Mathf.Deg2Rad);
-		return angular;
+		return axis*(angle * Mathf.Deg2Rad);
 	}
 
 	void OnTriggerEnter( Collider other ) {
